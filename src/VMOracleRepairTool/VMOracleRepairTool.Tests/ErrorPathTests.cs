@@ -22,9 +22,10 @@ namespace VMOracleRepairTool.Tests
             using var vm = new EmpowerVm("Standalone", "Feature Release 2, Feature Release 4");
             File.Delete(vm.Admin("Oracle12c", "tnsnames.ora"));
             vm.Start();
+            string log = vm.Log;
 
-            Assert.Contains("*EditTNSNamesOra : Can not find file: ", vm.Log);
-            Assert.DoesNotContain("StopService", vm.Log);
+            Assert.Contains("*EditTNSNamesOra : Can not find file: ", log);
+            Assert.DoesNotContain("StopService", log);
         }
 
         [Fact]
@@ -33,11 +34,12 @@ namespace VMOracleRepairTool.Tests
             using var vm = new EmpowerVm("Client", "Feature Release 3");
             File.Delete(vm.Services("OracleEmpower11g_4TNSListener"));
             vm.Start();
+            string log = vm.Log;
 
-            Assert.Contains("StopService   : OracleServiceEMPOWER Service Stopped", vm.Log);
-            Assert.Contains("StopService   : ** Try Again **", vm.Log);
-            Assert.DoesNotContain("StartService", vm.Log);
-            Assert.DoesNotContain("END VM ORACLE REPAIR TOOL", vm.Log);
+            Assert.Contains("StopService   : OracleServiceEMPOWER Service Stopped", log);
+            Assert.Contains("StopService   : ** Try Again **", log);
+            Assert.DoesNotContain("StartService", log);
+            Assert.DoesNotContain("END VM ORACLE REPAIR TOOL", log);
         }
     }
 }
