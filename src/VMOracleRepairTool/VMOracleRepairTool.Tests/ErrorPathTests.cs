@@ -29,6 +29,17 @@ namespace VMOracleRepairTool.Tests
         }
 
         [Fact]
+        public void FailedPfileStepLeavesNoPasswordInTheFilesItLeaves()
+        {
+            using var vm = new EmpowerVm("Standalone", "Feature Release 2, Feature Release 4");
+            File.Delete(vm.Oracle("Oracle12c/database/spfileEmpower.ora"));
+            vm.Start();
+
+            Assert.Contains("EditDatabaseFiles : Could not find file", vm.Log);
+            Assert.DoesNotMatch(@"SQLPlus \w+/\w+", File.ReadAllText(vm.Oracle("Oracle12c/database/Createfile.bat")));
+        }
+
+        [Fact]
         public void ListenerThatIsNotInstalledIsTriedAgainAndEndsTheRun()
         {
             using var vm = new EmpowerVm("Client", "Feature Release 3");

@@ -483,8 +483,8 @@ namespace VMOracleRepairTool
                 using (StreamWriter outputFile = File.CreateText(OracleDatabaseHome + cFile))
                 {
                     outputFile.WriteLine("Set local=");
-                    outputFile.WriteLine(OracleHomePath + @"\BIN\SQLPlus sys/CHANGE_ME as sysdba @" + createpfilesql);
-                    LogMessageToFile("CreateSPFile  Createfile.bat file: . . . " + OracleHomePath + @"\BIN\SQLPlus sys/*** as sysdba @" + createpfilesql);
+                    outputFile.WriteLine(OracleHomePath + @"\BIN\SQLPlus / as sysdba @" + createpfilesql);
+                    LogMessageToFile("CreateSPFile  Createfile.bat file: . . . " + OracleHomePath + @"\BIN\SQLPlus / as sysdba @" + createpfilesql);
                     LogMessageToFile("CreateSPFile  : . . . " + OracleDatabaseHome + cFile);
                 }
 
@@ -526,8 +526,8 @@ namespace VMOracleRepairTool
                 using (StreamWriter outputFile = File.CreateText(OracleDatabaseHome + rFile))
                 {
                     outputFile.WriteLine("Set local=");
-                    outputFile.WriteLine(OracleHomePath + @"\BIN\SQLPlus sys/CHANGE_ME as sysdba @" + runpfilesql);
-                    LogMessageToFile("CreateSPFile  : . . . " + OracleHomePath + @"\BIN\SQLPlus sys/*** as sysdba @" + runpfilesql);
+                    outputFile.WriteLine(OracleHomePath + @"\BIN\SQLPlus / as sysdba @" + runpfilesql);
+                    LogMessageToFile("CreateSPFile  : . . . " + OracleHomePath + @"\BIN\SQLPlus / as sysdba @" + runpfilesql);
                     LogMessageToFile("CreateSPFile  Runfile.bat file: . . . " + OracleDatabaseHome + rFile);
                 }
 
@@ -575,7 +575,7 @@ namespace VMOracleRepairTool
                 using (StreamWriter outputFile = File.CreateText(OracleHomePath + @"\" + cFile))
                 {
                     outputFile.WriteLine("Set local=");
-                    outputFile.WriteLine(OracleHomePath + @"\BIN\SQLPlus sys/CHANGE_ME as sysdba @" + dbsqlfile);
+                    outputFile.WriteLine(OracleHomePath + @"\BIN\SQLPlus / as sysdba @" + dbsqlfile);
                     LogMessageToFile("EditLSTNRDomain  Createfile.bat file: . . . " + OracleHomePath + cFile);
                 }
 
