@@ -244,7 +244,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("GetEmpowerRegistryKeys : " + e.Message.ToString());
+                LogMessageToFile("GetEmpowerRegistryKeys : " + e.Message);
                 return false;
             }
         }
@@ -272,7 +272,7 @@ namespace VMOracleRepairTool
 
                     for (int i = 0; i < lines.Length; i++)
                     {
-                        string line = lines[i].ToString();
+                        string line = lines[i];
 
                         if (line.Contains("ADDRESS = "))
                         {
@@ -301,7 +301,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("EditTNSNamesOra : " + e.Message.ToString());
+                LogMessageToFile("EditTNSNamesOra : " + e.Message);
                 return false;
             }
         }
@@ -334,7 +334,7 @@ namespace VMOracleRepairTool
 
                     for (int i = 0; i < lines.Length; i++)
                     {
-                        string line = lines[i].ToString();
+                        string line = lines[i];
 
                         if (line.Contains("TCP.INVITED_NODES = "))
                         {
@@ -358,7 +358,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("EditSQLNetOra   : " + e.Message.ToString());
+                LogMessageToFile("EditSQLNetOra   : " + e.Message);
                 return false;
             }
         }
@@ -396,7 +396,7 @@ namespace VMOracleRepairTool
 
                     for (int i = 0; i < lines.Length; i++)
                     {
-                        string line = lines[i].ToString();
+                        string line = lines[i];
 
                         if (line.Contains("*db_domain"))
                         {                       
@@ -431,7 +431,7 @@ namespace VMOracleRepairTool
 
                     for (int i = 0; i < lines.Length; i++)
                     {
-                        string line = lines[i].ToString();
+                        string line = lines[i];
 
                         if (line.Contains("domain"))
                         {
@@ -453,7 +453,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("EditDatabaseFiles : " + e.Message.ToString());
+                LogMessageToFile("EditDatabaseFiles : " + e.Message);
                 return false;
             }
         }
@@ -509,7 +509,7 @@ namespace VMOracleRepairTool
 
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    string line = lines[i].ToString();
+                    string line = lines[i];
 
                     if (line.Contains("*.db_domain"))
                     {
@@ -552,7 +552,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("EditDatabaseFiles : " + e.Message.ToString());
+                LogMessageToFile("EditDatabaseFiles : " + e.Message);
                 return false;
             }
         }
@@ -598,7 +598,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("EditLSTNRDomain : " + e.Message.ToString());
+                LogMessageToFile("EditLSTNRDomain : " + e.Message);
                 return false;
             }
         }
@@ -643,7 +643,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("*StopService  : " + e.Message.ToString());
+                LogMessageToFile("*StopService  : " + e.Message);
                 return false;
             }
         }
@@ -666,7 +666,7 @@ namespace VMOracleRepairTool
             }
             catch (Exception e)
             {
-                LogMessageToFile("*StartService : " + e.Message.ToString());
+                LogMessageToFile("*StartService : " + e.Message);
                 return false;
             }
         }
