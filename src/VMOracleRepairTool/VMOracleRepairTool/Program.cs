@@ -286,7 +286,7 @@ namespace VMOracleRepairTool
                                 line = "      (SERVICE_NAME = Empower." + computerName + ")";
                         }
 
-                        newLines.SetValue(line, i);
+                        newLines[i] = line;
                     }
                   
                     File.WriteAllLines(tnsnamesPathIntalled, newLines);
@@ -343,7 +343,7 @@ namespace VMOracleRepairTool
 
                         }
 
-                        newLines.SetValue(line, i);
+                        newLines[i] = line;
                     }
 
                     File.WriteAllLines(netadminPathInstalled, newLines);
@@ -402,7 +402,7 @@ namespace VMOracleRepairTool
                         {                       
                                 line = "*db_domain=" + computerName;
                         }
-                        newLines.SetValue(line, i);
+                        newLines[i] = line;
                     }
 
                     File.WriteAllLines(databaseinitPathInstalled, newLines);
@@ -439,7 +439,7 @@ namespace VMOracleRepairTool
                                 line = "*.db_domain='" + computerName + "'";
                         }
 
-                        newLines.SetValue(line, i);
+                        newLines[i] = line;
                     }
 
                     File.WriteAllLines(databaseinitPathInstalled, newLines);
@@ -515,7 +515,7 @@ namespace VMOracleRepairTool
                     {
                         line = "*.db_domain='" + computerName + "'";
                     }
-                    newLines.SetValue(line, i);
+                    newLines[i] = line;
                 }
 
                 File.WriteAllLines(databaseinitPathInstalled, newLines);
