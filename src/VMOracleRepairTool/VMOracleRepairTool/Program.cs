@@ -612,7 +612,6 @@ namespace VMOracleRepairTool
             proc.FileName = fileName;
             proc.CreateNoWindow = true;
             proc.WindowStyle = ProcessWindowStyle.Hidden;
-            proc.UseShellExecute = true;
             proc.Verb = "runas";  // elevate the process privilege
 
             LogMessageToFile(log + fileName);
