@@ -469,14 +469,14 @@ namespace VMOracleRepairTool
 
             try
             {
-                string spfileo = "spfileEmpower";
-                string paramo = "s_params.ora";
+                string spfile = "spfileEmpower";
+                string pfile = "s_params.ora";
                 string cFile = "Createfile.bat";
                 string createpfilesql = "Createfile.sql";
                 string rFile = "RunPfile.bat";
                 string runpfilesql = "Runfile.sql";
 
-                string databaseinitPathInstalled = Path.Combine(OracleDatabaseHome, paramo);
+                string databaseinitPathInstalled = Path.Combine(OracleDatabaseHome, pfile);
 
                 // write a bat file - this is too complex for a command line set, let's execute a batch file
                 // at the Oracle install path
@@ -491,8 +491,8 @@ namespace VMOracleRepairTool
                 // write a sql file - this creates the params.ora
                 using (StreamWriter pfilesqlFile = File.CreateText(OracleDatabaseHome + createpfilesql))
                 {
-                    pfilesqlFile.WriteLine("CREATE PFILE ='" + paramo + "' FROM SPFILE = '" + OracleDatabaseHome + spfileo + ".ora';");
-                    LogMessageToFile("CreateSPFile : . . . CREATE PFILE ='" + paramo + "' FROM SPFILE = '" + OracleDatabaseHome + @"\" + spfileo + ".ora';");
+                    pfilesqlFile.WriteLine("CREATE PFILE ='" + pfile + "' FROM SPFILE = '" + OracleDatabaseHome + spfile + ".ora';");
+                    LogMessageToFile("CreateSPFile : . . . CREATE PFILE ='" + pfile + "' FROM SPFILE = '" + OracleDatabaseHome + @"\" + spfile + ".ora';");
                     pfilesqlFile.WriteLine("exit;");
                     LogMessageToFile("CreateSPFile  Createfile.sql file: . . . " + OracleDatabaseHome + createpfilesql);
                 }
@@ -534,9 +534,9 @@ namespace VMOracleRepairTool
                 // write a sql file - this starts the database with the params.ora
                 using (StreamWriter pfilesqlFile = File.CreateText(OracleDatabaseHome + runpfilesql))
                 {
-                    pfilesqlFile.WriteLine("startup pfile='" + OracleDatabaseHome + "s_params.ora';");
+                    pfilesqlFile.WriteLine("startup pfile='" + OracleDatabaseHome + pfile + "';");
                     pfilesqlFile.WriteLine("exit;");
-                    LogMessageToFile("CreateSPFile: . . . startup pfile='" + OracleDatabaseHome + @"s_params.ora'" + ";");
+                    LogMessageToFile("CreateSPFile: . . . startup pfile='" + OracleDatabaseHome + pfile + "';");
                     LogMessageToFile("CreateSPFile  Runfile.sql file: . . . " + OracleDatabaseHome + runpfilesql);
                 }
 
@@ -547,7 +547,7 @@ namespace VMOracleRepairTool
                 File.Delete(OracleDatabaseHome + rFile);
                 File.Delete(OracleDatabaseHome + cFile);
                 File.Delete(OracleDatabaseHome + createpfilesql);
-                File.Delete(OracleDatabaseHome + paramo);
+                File.Delete(OracleDatabaseHome + pfile);
                 return true;
             }
             catch (Exception e)
