@@ -256,16 +256,16 @@ namespace VMOracleRepairTool
 
             try
             {
-                string tnsnamesPathIntalled = path + "tnsnames.ora";
+                string tnsnamesPathInstalled = path + "tnsnames.ora";
 
-                if ((File.Exists(tnsnamesPathIntalled)))
+                if (File.Exists(tnsnamesPathInstalled))
                 {
                     // backup the file in case we need to fix something
-                    File.Copy(tnsnamesPathIntalled, path + "tnsnames.bak", true);
+                    File.Copy(tnsnamesPathInstalled, path + "tnsnames.bak", true);
 
-                    LogMessageToFile("EditTNSNamesOra      : " + tnsnamesPathIntalled);
+                    LogMessageToFile("EditTNSNamesOra      : " + tnsnamesPathInstalled);
 
-                    string[] lines = File.ReadAllLines(tnsnamesPathIntalled);
+                    string[] lines = File.ReadAllLines(tnsnamesPathInstalled);
                     string[] newLines = new string[lines.Length];
 
                     // open file - search for the addresss, should be host: new host name
@@ -289,11 +289,11 @@ namespace VMOracleRepairTool
                         newLines[i] = line;
                     }
                   
-                    File.WriteAllLines(tnsnamesPathIntalled, newLines);
+                    File.WriteAllLines(tnsnamesPathInstalled, newLines);
                 }
                 else
                 {
-                    LogMessageToFile("*EditTNSNamesOra : Can not find file: " + tnsnamesPathIntalled);
+                    LogMessageToFile("*EditTNSNamesOra : Can not find file: " + tnsnamesPathInstalled);
                     return false;
                 }
 
